@@ -1,0 +1,4 @@
+public static class Pause
+{
+    public static bool positionIsFixed;
+}
