@@ -177,18 +177,18 @@ public class Game
     void Drag(float[] moves)
     {
         Touch touch = new Touch { phase = TouchPhase.Began, position = new Vector2(540, 200) };
-        Input.touches.Add(touch);
+        Input.touches = new[] { touch };
         knob.OnPointerEnter(new PointerEventData { pointerId = 0 });
         Frame();
         foreach (float move in moves)
         {
             touch = new Touch { phase = TouchPhase.Moved, position = new Vector2(touch.position.x + move, 200), deltaPosition = new Vector2(move, 0) };
-            Input.touches[0] = touch;
+            Input.touches = new[] { touch };
             Frame();
         }
-        Input.touches[0] = new Touch { phase = TouchPhase.Ended, position = touch.position };
+        Input.touches = new[] { new Touch { phase = TouchPhase.Ended, position = touch.position } };
         Frame();
-        Input.touches.Clear();
+        Input.touches = new Touch[0];
     }
 
     static Dictionary<string, object> GlobalsNow()

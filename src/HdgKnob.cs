@@ -43,7 +43,7 @@ public class HdgKnob : MonoBehaviour, IPointerEnterHandler // Required interface
     {
         if (Input.touchCount > 0)
         {
-            touch = Input.GetTouch(eventData.pointerId);
+            touch = System.Array.Find(Input.touches, t => t.fingerId == eventData.pointerId);
             pointerID = eventData.pointerId;
 
             if (touch.phase == TouchPhase.Began)
@@ -66,7 +66,7 @@ public class HdgKnob : MonoBehaviour, IPointerEnterHandler // Required interface
     {
         if (isOnButton == true)
         {
-            touch = Input.GetTouch(pointerID);
+            touch = System.Array.Find(Input.touches, t => t.fingerId == pointerID);
 
             deltaPositionX = touch.position.x - startPositionX;
 
@@ -89,7 +89,7 @@ public class HdgKnob : MonoBehaviour, IPointerEnterHandler // Required interface
             RotButton.transform.localEulerAngles = new Vector3(0.0f, 0.0f, RotButton.transform.localEulerAngles.z - touch.deltaPosition.x * usedSensitivity);
 
 
-            if (touch.phase == TouchPhase.Ended)
+            if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
             {
                 isOnButton = false;
                 Globals.bottomDrawer_ignoreTouch = false;

@@ -60,7 +60,7 @@ public class Helper
 
         float distance = Mathf.Sin(rlat1) * Mathf.Sin(rlat2) + Mathf.Cos(rlat1) * Mathf.Cos(rlat2) * Mathf.Cos(t_rad);
 
-        distance = Mathf.Acos(distance);
+        distance = Mathf.Acos(Mathf.Clamp(distance, -1f, 1f));
         distance = distance * 180 / Mathf.PI;
         distance = distance * 60 * 1.1515f;
 

@@ -249,6 +249,7 @@ namespace UnityEngine
 
     public struct Touch
     {
+        public int fingerId;
         public TouchPhase phase;
         public Vector2 position;
         public Vector2 deltaPosition;
@@ -257,11 +258,11 @@ namespace UnityEngine
     public static class Input
     {
         // The touches on the screen, set by the start.
-        public static List<Touch> touches = new List<Touch>();
+        public static Touch[] touches = new Touch[0];
 
         public static int touchCount
         {
-            get { return touches.Count; }
+            get { return touches.Length; }
         }
 
         public static Touch GetTouch(int index)

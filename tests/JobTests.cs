@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using GooglePlayGames;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -191,6 +192,18 @@ public class JobTests
 
         Assert.Equal(19, Globals.selHeading);
         Assert.Equal(331, game.knob.RotButton.transform.localEulerAngles.z, 3);
+        Assert.False(Globals.bottomDrawer_ignoreTouch);
+
+        // finger 1 on the knob while finger 0 rests elsewhere; finger 0 lifts, so finger 1 is the first touch
+        Input.touches = new[] { new Touch { fingerId = 0 }, new Touch { fingerId = 1, phase = TouchPhase.Began } };
+        game.knob.OnPointerEnter(new PointerEventData { pointerId = 1 });
+        game.Frame();
+        Input.touches = new[] { new Touch { fingerId = 1, phase = TouchPhase.Moved, deltaPosition = new Vector2(40, 0) } };
+        game.Frame();
+        Input.touches = new[] { new Touch { fingerId = 1, phase = TouchPhase.Ended } };
+        game.Frame();
+
+        Assert.Equal(39, Globals.selHeading);
         Assert.False(Globals.bottomDrawer_ignoreTouch);
     }
 
