@@ -264,11 +264,6 @@ namespace UnityEngine
         {
             get { return touches.Length; }
         }
-
-        public static Touch GetTouch(int index)
-        {
-            return touches[index];
-        }
     }
 
     // Kept in a file, so that a choice lasts from one start to the next.
