@@ -15,7 +15,7 @@ public class Holding : MonoBehaviour
             return new Vector3
                    (
                        Mathf.Sin(Mathf.Deg2Rad * aircraftRadial)*Convert.NMToM(aircraftDistance_NM),
-                       Convert.FTToM(4000),
+                       Convert.FTToM(aircraftAlt_Ft),
                        Mathf.Cos(Mathf.Deg2Rad * aircraftRadial)*Convert.NMToM(aircraftDistance_NM)
                    );
         }
