@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// One test a job of shared/JOBS.md, through the scripts as the start joins them.
+// The app's jobs, through the scripts as the start joins them.
 public class JobTests
 {
     static string Text(GameObject o)
